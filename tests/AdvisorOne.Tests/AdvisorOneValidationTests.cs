@@ -101,6 +101,7 @@ namespace AdvisorOne.Tests
             Assert.Equal((byte)1, Value("AdvisorOne.WirelessDevices(1).WrldVariant.WrldVariant"));
 
             Assert.False(Set("AdvisorOne.WirelessDevices(1).WrldPortParms.DIP_RFID", "*0100001"));
+            Assert.False(Set("AdvisorOne.WirelessDevices(1).WrldPortParms.DIP_RFID", "*0G00001"));
             Assert.Equal("*0F00001", Value("AdvisorOne.WirelessDevices(1).WrldPortParms.DIP_RFID"));
             Assert.Equal((byte)0xff, Value("AdvisorOne.WirelessDevices(1).WrldPortParms.DIP_DEVTYPE"));
 
@@ -134,6 +135,8 @@ namespace AdvisorOne.Tests
             Assert.True(Set("AdvisorOne.Sensors(0).SnInpPortParms.DIGITAL.DIP_RFID", "*0A12345"));
             Assert.Equal((byte)0x3A, Value("AdvisorOne.Sensors(0).SnInpPortParms.DIGITAL.DIP_DEVTYPE"));
             Assert.Equal((byte)1, Value("AdvisorOne.Sensors(0).SnInpPortParms.DIGITAL.DIP_PARAMS.SnSpecDevParms"));
+            Assert.True(Set("AdvisorOne.Sensors(0).SnInpPortParms.DIGITAL.DIP_RFID", "*0G12345"));
+            Assert.Equal((byte)0xff, Value("AdvisorOne.Sensors(0).SnInpPortParms.DIGITAL.DIP_DEVTYPE"));
         }
 
         [Fact]

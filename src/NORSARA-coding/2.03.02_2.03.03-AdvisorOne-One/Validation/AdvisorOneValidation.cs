@@ -230,7 +230,8 @@ namespace Validation2
 
             if (identify.StartsWith("*0") && identify.Length == 8)
             {
-                devType = 48 + int.Parse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier);
+                int digit;
+                if (int.TryParse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
             }
             else
             {
@@ -398,7 +399,8 @@ namespace Validation2
                 int devType = 0xff;
                 if (identify.StartsWith("*0") && identify.Length == 8)
                 {
-                    devType = 48 + int.Parse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier);
+                    int digit;
+                    if (int.TryParse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
                 }
                 panel[string.Format("AdvisorOne.Sensors({0}).SnInpPortParms.DIGITAL.DIP_DEVTYPE", index)].Value = System.Convert.ToByte(typeMaker.GetEnumValue("DigRfDevType", devType));
                 if (devType == 0x3A)

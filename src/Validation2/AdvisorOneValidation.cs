@@ -222,21 +222,21 @@ namespace Validation2
         static bool ValidateWirelessDevices(CObjectInstance obj, CDeviceInstance panel, bool showErrors)
         {
             int index = CommonValidation.FindIndex(obj.FullObjectID);
-            string identify = obj.StringValue;
-            if (identify == null) identify = string.Empty;
+            string rfId = obj.StringValue;
+            if (rfId == null) rfId = string.Empty;
             TypeMaker typeMaker = panel.TypeMaker;
 
             int devType = 0;
 
-            if (identify.StartsWith("*0") && identify.Length == 8)
+            if (rfId.StartsWith("*0") && rfId.Length == 8)
             {
                 int digit;
-                if (int.TryParse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
+                if (int.TryParse(rfId.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
             }
             else
             {
                 panel[string.Format("AdvisorOne.WirelessDevices({0}).WrldPortParms.DIP_DEVTYPE", index)].Value = (byte)0xff;
-                if (!string.IsNullOrWhiteSpace(identify))
+                if (!string.IsNullOrWhiteSpace(rfId))
                 {
                     panel[string.Format("AdvisorOne.WirelessDevices({0}).WrldPortParms.DIP_RFID", index)].Value = null;
                 }
@@ -372,8 +372,8 @@ namespace Validation2
 
             if (obj.FullObjectName.EndsWith(").SnInpPortParms.DIGITAL.DIP_RFID"))
             {
-                string identify = obj.StringValue;
-                if (identify == null) identify = string.Empty;
+                string rfId = obj.StringValue;
+                if (rfId == null) rfId = string.Empty;
 
                 CObjectInstance objInstance = CommonValidation.FindEqualObjectInstance(obj, "AdvisorOne.Sensors()", "AdvisorOne.Sensors().SnInpPortParms.DIGITAL.DIP_RFID", panel, true);
                 if (objInstance != null)
@@ -397,10 +397,10 @@ namespace Validation2
 
                 TypeMaker typeMaker = panel.TypeMaker;
                 int devType = 0xff;
-                if (identify.StartsWith("*0") && identify.Length == 8)
+                if (rfId.StartsWith("*0") && rfId.Length == 8)
                 {
                     int digit;
-                    if (int.TryParse(identify.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
+                    if (int.TryParse(rfId.Substring(2, 1), System.Globalization.NumberStyles.AllowHexSpecifier, null, out digit)) devType = 48 + digit;
                 }
                 panel[string.Format("AdvisorOne.Sensors({0}).SnInpPortParms.DIGITAL.DIP_DEVTYPE", index)].Value = System.Convert.ToByte(typeMaker.GetEnumValue("DigRfDevType", devType));
                 if (devType == 0x3A)
@@ -584,15 +584,12 @@ namespace Validation2
 
         public static bool ValidateTrigger(CObjectInstance obj, CDeviceInstance panel, bool showErrors)
         {
-            string indexObject = "";
-            string magString = "";
-
-            indexObject = StringHelper.ReturnFirstIndexID(obj.FullObjectID);
-            magString = string.Format("AdvisorOne.CentralStations({0}).MainOptions.MaxAttempts", indexObject);
-            CObjectInstance tempCheck = panel[magString];
-            if ((int)obj.Value > (int)tempCheck.Value)
+            string indexObject = StringHelper.ReturnFirstIndexID(obj.FullObjectID);
+            string maxAttemptsString = string.Format("AdvisorOne.CentralStations({0}).MainOptions.MaxAttempts", indexObject);
+            CObjectInstance maxAttempts = panel[maxAttemptsString];
+            if ((int)obj.Value > (int)maxAttempts.Value)
             {
-                obj.Value = tempCheck.Value;
+                obj.Value = maxAttempts.Value;
             }
 
             return true;
@@ -600,15 +597,12 @@ namespace Validation2
 
         public static bool ValidateMaxAttempts(CObjectInstance obj, CDeviceInstance panel, bool showErrors)
         {
-            string indexObject = "";
-            string triggerString = "";
-
-            indexObject = StringHelper.ReturnFirstIndexID(obj.FullObjectID);
-            triggerString = string.Format("AdvisorOne.CentralStations({0}).MainOptions.BackupUsageTrigger", indexObject);
-            CObjectInstance tempCheck = panel[triggerString];
-            if ((int)obj.Value < (int)tempCheck.Value)
+            string indexObject = StringHelper.ReturnFirstIndexID(obj.FullObjectID);
+            string triggerString = string.Format("AdvisorOne.CentralStations({0}).MainOptions.BackupUsageTrigger", indexObject);
+            CObjectInstance trigger = panel[triggerString];
+            if ((int)obj.Value < (int)trigger.Value)
             {
-                tempCheck.Value = obj.Value;
+                trigger.Value = obj.Value;
             }
 
             return true;
